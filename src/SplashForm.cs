@@ -39,6 +39,8 @@ namespace DelayedStartupTool
             {
                 // Load never fires for a hidden form, so the launch sequence starts here instead;
                 // a visible form starts from SplashForm_Load.
+                // The handle lets BeginLaunch defer with BeginInvoke and Close end Program's loop.
+                CreateHandle();
                 BeginLaunch();
             }
         }
