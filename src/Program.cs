@@ -16,11 +16,11 @@ namespace DelayedStartupTool
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            if (!args.Contains("/launch", StringComparer.OrdinalIgnoreCase))
+            if (!args.Contains("/launch"))
             {
                 Application.Run(new Form1());
             }
-            else if (!args.Contains("/hidden", StringComparer.OrdinalIgnoreCase))
+            else if (!args.Contains("/hidden"))
             {
                 Application.Run(new SplashForm());
             }
