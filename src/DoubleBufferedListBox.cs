@@ -479,11 +479,12 @@ namespace DelayedStartupTool
                     var data = new DataObject("ListBoxItem", item);
                     data.SetData("DragIndex", originalIndex);
 
-                    // DoDragDrop blocks until the drop ends. OnDragDrop runs inside it, and the
-                    // fields are cleared again afterwards.
+                    // dragIndex is cleared first: a mouse move dispatched inside DoDragDrop must not
+                    // start a second drag. DoDragDrop blocks until the drop ends; OnDragDrop runs
+                    // inside it and reads originalIndex and hoverIndex, cleared afterwards.
+                    dragIndex = -1;
                     DoDragDrop(data, DragDropEffects.Move);
 
-                    dragIndex = -1;
                     originalIndex = -1;
                     hoverIndex = -1;
                 }
