@@ -112,6 +112,7 @@ namespace DelayedStartupTool
             public IntPtr hSource;
             public int dwID;
             public int dwFlags;
+            public int dwMask;
             public int dwTime;
             public IntPtr dwExtraInfo;
             public int cxContact;

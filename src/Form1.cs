@@ -289,7 +289,7 @@ namespace DelayedStartupTool
                         }
                     }
                 }
-                else if (line.StartsWith("start \"\" ") || line.StartsWith("call "))
+                else if (line.StartsWith("start \"") || line.StartsWith("call "))
                 {
                     string filePath = string.Empty;
                     string arguments = string.Empty;
@@ -334,9 +334,14 @@ namespace DelayedStartupTool
                     {
                         filePath = line.Substring("call ".Length).Trim('"');
                     }
+                    else if (line.Contains("\" /b \""))
+                    {
+                        // 格式: start "名称" /b "path"，bat/cmd 脚本的写法；路径是最后一个引号段
+                        filePath = line.Substring(line.LastIndexOf("\" /b \"") + "\" /b \"".Length).Trim('"');
+                    }
 
-                    // 如果不是bat文件，则添加到启动项
-                    if (!string.IsNullOrEmpty(filePath) && !filePath.EndsWith(".bat", StringComparison.OrdinalIgnoreCase))
+                    // 读到路径则添加到启动项，bat/cmd 脚本也一样
+                    if (!string.IsNullOrEmpty(filePath))
                     {
                         // 计算备注：从 :: 准备启动 行提取，如果等于文件名则删除
                         string fileName = Path.GetFileName(filePath);
@@ -422,7 +427,10 @@ namespace DelayedStartupTool
                 // Writes the mode back in the same quoted form that LoadSettings trims.
                 File.WriteAllText(settingsFilePath, "\"" + startupMode + "\"", Encoding.UTF8);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("保存设置失败: " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>
@@ -995,7 +1003,7 @@ namespace DelayedStartupTool
 
         /// <summary>
         /// Builds the batch file used in command-line mode. ParseStartupItemsFromBat reads it back
-        /// by matching the exact ":: 准备启动: ", "echo 将在 " and "start \"\" " prefixes written here,
+        /// by matching the exact ":: 准备启动: ", "echo 将在 " and "start \"" prefixes written here,
         /// so changing any of these literals breaks the startup self-check.
         /// </summary>
         private string GenerateBatContent()
@@ -1050,8 +1058,8 @@ namespace DelayedStartupTool
                 if (expandedPath.EndsWith(".bat", StringComparison.OrdinalIgnoreCase) || expandedPath.EndsWith(".cmd", StringComparison.OrdinalIgnoreCase))
                 {
                     // Batch and command scripts run with /b inside this console window. Their
-                    // quoted title is the display name rather than "", and this is the format the
-                    // parser does not pick up.
+                    // quoted title is the display name rather than "", and the parser reads the
+                    // path after " /b ".
                     batContent.AppendLine($"start \"{displayName}\" /b \"{expandedPath}\"");
                 }
                 else

@@ -242,9 +242,10 @@ namespace DelayedStartupTool
                     string json = File.ReadAllText(configPath, System.Text.Encoding.UTF8);
                     startupItems = JsonHelper.DeserializeItems(json);
                 }
-                catch
+                catch (Exception ex)
                 {
                     startupItems = null;
+                    MessageBox.Show("加载配置失败: " + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }

@@ -167,17 +167,31 @@ namespace DelayedStartupTool
         /// <summary>
         /// Splits the array body into top-level {...} texts by counting braces. Text outside any
         /// object, such as commas and line breaks, is dropped, and nested braces stay inside their
-        /// object.
+        /// object. Braces inside a string value are text and are not counted.
         /// </summary>
         private static string[] SplitJsonObjects(string content)
         {
             var result = new System.Collections.Generic.List<string>();
             int braceDepth = 0;
             var currentObject = new System.Text.StringBuilder();
+            bool inString = false;
+            bool escaped = false;
 
             foreach (char c in content)
             {
-                if (c == '{')
+                if (inString || c == '"')
+                {
+                    // A quote opens or closes a string unless a backslash escapes it.
+                    if (escaped)
+                        escaped = false;
+                    else if (c == '\\')
+                        escaped = true;
+                    else if (c == '"')
+                        inString = !inString;
+                    if (braceDepth > 0)
+                        currentObject.Append(c);
+                }
+                else if (c == '{')
                 {
                     braceDepth++;
                     currentObject.Append(c);

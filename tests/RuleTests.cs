@@ -21,7 +21,7 @@ namespace DelayedStartupTool.Tests
         {
             var items = new List<StartupItem>
             {
-                new StartupItem("C:\\Program Files\\a \"b\".exe", 12, "tab\there\r\nnext", "-x \"y\\\""),
+                new StartupItem("C:\\Program Files\\a \"b\".exe", 12, "tab\there}\r\nnext", "-x {\"y\\\""),
                 new StartupItem(null, 0)
             };
 
@@ -55,17 +55,17 @@ namespace DelayedStartupTool.Tests
         }
 
         [Fact]
-        public void TheBatchReadsBackAsItsItemsLessBatchFilesAndCommentsEqualToTheFileName()
+        public void TheBatchReadsBackAsItsItemsScriptsIncludedLessCommentsEqualToTheFileName()
         {
             using (var form = FormWith(
                 new StartupItem("/x/a.exe", 3, "", "-a \"q\""),
-                new StartupItem("/x/b.exe", 0, "b.exe"),
                 new StartupItem("/x/c.bat", 2, "脚本"),
+                new StartupItem("/x/b.exe", 0, "b.exe"),
                 new StartupItem("/x/d.exe", 5, "备注 & 100%")))
             {
                 var items = Parse(form, (string)Ui.Call(form, "GenerateBatContent"));
 
-                Assert.Equal(new[] { "/x/a.exe|3||-a \"q\"", "/x/b.exe|0||", "/x/d.exe|5|备注 & 100%|" }, items.Select(Text));
+                Assert.Equal(new[] { "/x/a.exe|3||-a \"q\"", "/x/c.bat|2|脚本|", "/x/b.exe|0||", "/x/d.exe|5|备注 & 100%|" }, items.Select(Text));
             }
         }
 
@@ -78,7 +78,7 @@ namespace DelayedStartupTool.Tests
                     + ":: 准备启动: 保留\necho 将在 4 秒后启动...\nset Y=2\nstart \"\" /x/b.exe -v\n"
                     + "call \"/x/c.exe\"\ncall \"/x/d.bat\"\n";
 
-                Assert.Equal(new[] { "/x/a.exe|0||", "/x/b.exe|4|保留|-v", "/x/c.exe|0||" }, Parse(form, bat).Select(Text));
+                Assert.Equal(new[] { "/x/a.exe|0||", "/x/b.exe|4|保留|-v", "/x/c.exe|0||", "/x/d.bat|0||" }, Parse(form, bat).Select(Text));
             }
         }
 
