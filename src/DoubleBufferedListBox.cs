@@ -13,7 +13,7 @@ namespace DelayedStartupTool
     /// </summary>
     public class DoubleBufferedListBox : ListBox
     {
-        // 长按检测变量
+        // 拖拽检测变量
         private Point dragStartPoint;
         private int dragIndex = -1;
         private int originalIndex = -1;

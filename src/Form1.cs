@@ -661,11 +661,8 @@ namespace DelayedStartupTool
             string orderText = (index + 1).ToString().PadLeft(orderDigits, '0') + ".";
             string delayText = item.Delay.ToString().PadLeft(delayDigits, ' ') + "秒";
 
-            int delayWidth = delayColumnWidth;
-            int orderWidth = orderColumnWidth;
-
-            Rectangle delayRect = new Rectangle(bounds.Right - delayWidth - 4, bounds.Y, delayWidth, bounds.Height);
-            Rectangle orderRect = new Rectangle(bounds.X + 2, bounds.Y, orderWidth, bounds.Height);
+            Rectangle delayRect = new Rectangle(bounds.Right - delayColumnWidth - 4, bounds.Y, delayColumnWidth, bounds.Height);
+            Rectangle orderRect = new Rectangle(bounds.X + 2, bounds.Y, orderColumnWidth, bounds.Height);
             int nameRightMargin = 40;
             // The name takes the space between the order column and the delay column, less a
             // 40-pixel gap for the dashed leader. It never drops below 10 pixels, even in very
